@@ -1,0 +1,35 @@
+/*
+ * Button callbacks for the load-game screen: back to the start page, delete through
+ * LoadGameManager, or load through it and then open mode selection.
+ */
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class LoadGameButtonHandler : MonoBehaviour
+{
+    private const int START_PAGE_SCENE_ID = 1;
+    private const int MODE_SELECTION_SCENE_ID = 4;
+
+
+    [Header("New Game Manager")]
+    public GameObject loadGameManager;
+
+    public void Back()
+    {
+        SceneManager.LoadScene(START_PAGE_SCENE_ID);
+    }
+
+    public void Load()
+    {
+        // Load is called first so it finishes before the scene switches to mode selection.
+        loadGameManager.GetComponent<LoadGameManager>().Load();
+
+        SceneManager.LoadScene(MODE_SELECTION_SCENE_ID);
+    }
+
+    public void Delete()
+    {
+        loadGameManager.GetComponent<LoadGameManager>().Delete();
+    }
+
+}
