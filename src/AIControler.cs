@@ -83,7 +83,7 @@ public class AIControler : AbstractAIControler
     public void Start()
     {
         // Disabling does not end Start, so the path is still loaded for human cars.
-        if (transform.GetComponent<CarManager>().typeOfDriver == CarDriver.HUMAN)
+        if (transform.GetComponent<CarManager>().typeOfDriver == TypeOfDriver.PLAYER)
         {
             enabled = false;
         }
