@@ -436,7 +436,7 @@ namespace UnityEngine
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     bool serialized = type.Assembly == engine
-                        || (field.IsPublic && !field.IsNotSerialized)
+                        || (field.IsPublic && (field.Attributes & FieldAttributes.NotSerialized) == 0)
                         || field.IsDefined(typeof(SerializeField), false);
                     if (serialized && !field.IsInitOnly)
                     {
