@@ -113,11 +113,12 @@ public class XmlCarManager
 
         for (int i = 0; i < carNodeList.Count; i++)
         {
-            // Names match case-insensitively; only the first match is removed and nothing is
+            // Names match case-insensitively; only the first match is removed, then the list is
             // saved.
             if (carNodeList[i].Attributes[CAR_NAME_ATTRIBUTE].Value.ToLower() == name.ToLower())
             {
                 carNodeList[i].ParentNode.RemoveChild(carNodeList[i]);
+                carInfo.Save("Assets/Resources/DataFile/CarsList.xml");
                 return true;
             }
         }
