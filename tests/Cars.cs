@@ -27,13 +27,17 @@ public static class Cars
         GameObject car = new GameObject(name);
         Rigidbody body = car.AddComponent<Rigidbody>();
         body.useGravity = false;
+        body.mass = 1000f;
         BoxCollider hull = Child(car, "Body", new Vector3(0f, 0.5f, 0f)).AddComponent<BoxCollider>();
         hull.size = new Vector3(2f, 1f, 4f);
         CarManager manager = car.AddComponent<CarManager>();
         manager.enginePower = new AnimationCurve(new Keyframe(0f, 100f), new Keyframe(3000f, 300f), new Keyframe(6000f, 100f));
         manager.gearRation = new System.Collections.Generic.List<float> { 3f, 2f, 1.5f, 1f };
         car.AddComponent<PlayerControler>();
-        car.AddComponent<AIControler>();
+        AIControler driver = car.AddComponent<AIControler>();
+        driver.frontSensorPosition = 2.2f;
+        driver.frontSideSensorPositionOffset = 0.9f;
+        driver.frontSideSensorAngle = 30f;
         car.AddComponent<InputManager>();
         car.AddComponent<LightManager>();
         car.AddComponent<TireAnimatorManager>();
