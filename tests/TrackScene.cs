@@ -42,10 +42,10 @@ public class TrackScene
     }
 
     /// <summary>
-    /// The way a player reaches a race: a profile as the new-game scene stores it owning car Alpha,
+    /// The way a player reaches a race: a profile as the new-game scene stores it owning the car,
     /// the mode, the car, and the track chosen in the track selection scene, whose Race loads it.
     /// </summary>
-    public static TrackScene Start(GameMode mode, string track = "CircleTrack")
+    public static TrackScene Start(GameMode mode, string track = "CircleTrack", string car = "Alpha-Blue")
     {
         Cars.RegisterCatalogue();
         PlayerPrefs.SetString("Racer", "<player password=\"abc\" points =\"1000\"><cars></cars><tracks></tracks></player>");
@@ -53,8 +53,8 @@ public class TrackScene
         global::Player.player = new XmlDocument();
         global::Player.player.LoadXml(PlayerPrefs.GetString("Racer"));
         global::Player.FillInfo();
-        global::Player.UnlockCar("Alpha", 0);
-        global::Player.SelectedCarId = "Alpha-Blue";
+        global::Player.UnlockCar(car.Split('-')[0], 0);
+        global::Player.SelectedCarId = car;
         global::Player.gameMode = mode;
         TrackScene circle = Register("CircleTrack", 8, true);
         TrackScene coast = Register("CoastTrack", 9, false);
