@@ -87,7 +87,6 @@ public class CountDownManager : MonoBehaviour
         isOver = false;
         GameUI.SetActive(false);
         StartCoroutine(StartCountDown());
-        isOver = true;
     }
     /// <summary>
     /// Runs each frame.
@@ -133,5 +132,6 @@ public class CountDownManager : MonoBehaviour
         {
             GhostCarManager.SetActive(true);
         }
+        isOver = true;
     }
 }
