@@ -119,6 +119,7 @@ public class TrackScene
         Finish.position = circular ? new Vector3(0f, 0f, 10f) : line[line.Length - 1];
         BoxCollider finishLine = Finish.gameObject.AddComponent<BoxCollider>();
         finishLine.isTrigger = true;
+        finishLine.center = new Vector3(0f, 5.1f, 0f);
         finishLine.size = new Vector3(40f, 10f, 2f);
         finishLine.tag = "Trigger";
 
