@@ -7,6 +7,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Xml;
 using UnityEngine;
 using Xunit;
 
@@ -49,6 +50,20 @@ public abstract class GameTest : IDisposable
             Directory.CreateDirectory(Path.GetDirectoryName(target));
             File.Copy(file, target);
         }
+    }
+
+    /// <summary>
+    /// A profile as the new-game scene stores it (1000 points, no cars, no tracks), loaded into
+    /// Player, with the mode chosen.
+    /// </summary>
+    public static void NewProfile(string name, GameMode mode)
+    {
+        Player.Name = name;
+        PlayerPrefs.SetString(name, "<player password=\"abc\" points =\"1000\"><cars></cars><tracks></tracks></player>");
+        Player.player = new XmlDocument();
+        Player.player.LoadXml(PlayerPrefs.GetString(name));
+        Player.FillInfo();
+        Player.gameMode = mode;
     }
 
     /// <summary>

@@ -6,7 +6,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Xml;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -35,7 +34,7 @@ public class ShowroomTests : GameTest
     [Fact]
     public void ShowroomShowsCarsAndColoursWithTheirStatsAndLeaves()
     {
-        Profile(GameMode.RACE);
+        NewProfile("Ann", GameMode.RACE);
         Cars.RegisterCatalogue();
         Host.Load(5);
         Host.Frames(2);
@@ -94,7 +93,7 @@ public class ShowroomTests : GameTest
     [Fact]
     public void LockedCarIsRefusedWhenPointsAreShortAndBoughtWhenEnough()
     {
-        Profile(GameMode.RACE);
+        NewProfile("Ann", GameMode.RACE);
         ShowBravo();
         Player.AddPoints(-300);
         unlock.Unlock();
@@ -121,7 +120,7 @@ public class ShowroomTests : GameTest
     [Fact]
     public void UpgradeStepsMoveSlidersAndCostAndApplySpendsIt()
     {
-        Profile(GameMode.RACE);
+        NewProfile("Ann", GameMode.RACE);
         Cars.RegisterCatalogue();
         Host.Load(5);
         Host.Frame();
@@ -148,7 +147,7 @@ public class ShowroomTests : GameTest
     [Fact]
     public void UpgradeStepsStopAtTheCapAndAtThePointsLeft()
     {
-        Profile(GameMode.RACE);
+        NewProfile("Ann", GameMode.RACE);
         Cars.RegisterCatalogue();
         Host.Load(5);
         Host.Frame();
@@ -176,7 +175,7 @@ public class ShowroomTests : GameTest
     [Fact]
     public void TrackCarouselShowsLapsRewardsAndRecordPerMode()
     {
-        Profile(GameMode.RACE);
+        NewProfile("Ann", GameMode.RACE);
         PlayerPrefs.SetString("CircleTrack-Race Mode", 75.5.ToString() + "\nBob\nBravo-Green");
         Host.Load(6);
         Host.Frame();
@@ -203,7 +202,7 @@ public class ShowroomTests : GameTest
     [Fact]
     public void LockedTrackIsBoughtWithEnoughPointsAndRaceLoadsItsScene()
     {
-        Profile(GameMode.RACE);
+        NewProfile("Ann", GameMode.RACE);
         Host.Load(6);
         Host.Frame();
         carousel.Move(1);
@@ -226,7 +225,7 @@ public class ShowroomTests : GameTest
         Host.Frame();
         Assert.Equal("CoastTrack", SceneManager.GetActiveScene().name);
 
-        Profile(GameMode.KO);
+        NewProfile("Ann", GameMode.KO);
         Host.Load(6);
         Host.Frame();
         Assert.True(tracks.RaceButton.interactable);
@@ -242,7 +241,7 @@ public class ShowroomTests : GameTest
     [Fact]
     public void UnlockedModelsAndTracksComeFirstAndKOOpensALockedCircularTrack()
     {
-        Profile(GameMode.RACE);
+        NewProfile("Ann", GameMode.RACE);
         Host.RegisterPrefab("Prefabs/Cars/Aaa_Bravo-Green", () => Cars.Build("Aaa_Bravo-Green"));
         Cars.Register("Alpha-Blue");
         string list = Path.Combine("Assets", "Resources", "DataFile", "TrackList.xml");
@@ -263,7 +262,7 @@ public class ShowroomTests : GameTest
     [Fact]
     public void CarsColoursAndTracksWrapAroundBothWays()
     {
-        Profile(GameMode.RACE);
+        NewProfile("Ann", GameMode.RACE);
         Cars.RegisterCatalogue();
         Host.Load(5);
         Host.Frame();
@@ -286,7 +285,7 @@ public class ShowroomTests : GameTest
     [Fact]
     public void PriceEqualToThePointsBuysCarAndTrack()
     {
-        Profile(GameMode.RACE);
+        NewProfile("Ann", GameMode.RACE);
         ShowBravo();
         Player.AddPoints(-200);
         unlock.Unlock();
@@ -309,16 +308,6 @@ public class ShowroomTests : GameTest
         selection.ChangeCar(1);
         Host.Frame();
         AssertLayout(true);
-    }
-
-    private static void Profile(GameMode mode)
-    {
-        Player.Name = "Ann";
-        PlayerPrefs.SetString(Player.Name, "<player password=\"abc\" points =\"1000\"><cars></cars><tracks></tracks></player>");
-        Player.player = new XmlDocument();
-        Player.player.LoadXml(PlayerPrefs.GetString(Player.Name));
-        Player.FillInfo();
-        Player.gameMode = mode;
     }
 
     private void BuildShowroom()

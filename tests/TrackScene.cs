@@ -8,7 +8,6 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using System.Xml;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -48,14 +47,9 @@ public class TrackScene
     public static TrackScene Start(GameMode mode, string track = "CircleTrack", string car = "Alpha-Blue")
     {
         Cars.RegisterCatalogue();
-        PlayerPrefs.SetString("Racer", "<player password=\"abc\" points =\"1000\"><cars></cars><tracks></tracks></player>");
-        global::Player.Name = "Racer";
-        global::Player.player = new XmlDocument();
-        global::Player.player.LoadXml(PlayerPrefs.GetString("Racer"));
-        global::Player.FillInfo();
+        GameTest.NewProfile("Racer", mode);
         global::Player.UnlockCar(car.Split('-')[0], 0);
         global::Player.SelectedCarId = car;
-        global::Player.gameMode = mode;
         TrackScene circle = Register("CircleTrack", 8, true);
         TrackScene coast = Register("CoastTrack", 9, false);
         TrackSelectionSceneManager chooser = null;
