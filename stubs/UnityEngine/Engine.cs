@@ -21,7 +21,7 @@ namespace UnityEngine
         internal static readonly List<BoxCollider> boxes = new List<BoxCollider>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly List<Object> doomed = new List<Object>();
-        private static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
+        private static readonly Dictionary<(Type, string, int), MethodInfo> messages = new Dictionary<(Type, string, int), MethodInfo>();
         internal static int building;
         internal static SceneEntry activeScene = new SceneEntry(-1, "", null);
         internal static SceneEntry pendingScene;
@@ -113,14 +113,14 @@ namespace UnityEngine
         internal static void Send(Component target, string message, object argument = null)
         {
             int count = argument is null ? 0 : 1;
-            if (!messages.TryGetValue((target.GetType(), message + count), out MethodInfo method))
+            if (!messages.TryGetValue((target.GetType(), message, count), out MethodInfo method))
             {
                 for (Type type = target.GetType(); type != null && method is null; type = type.BaseType)
                 {
                     method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                         .FirstOrDefault(m => m.Name == message && m.GetParameters().Length == count);
                 }
-                messages[(target.GetType(), message + count)] = method;
+                messages[(target.GetType(), message, count)] = method;
             }
             try
             {
