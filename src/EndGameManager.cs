@@ -492,8 +492,12 @@ public class EndGameManager : MonoBehaviour
     /// </summary>
     public void BackToMenu()
     {
-        CheckPersonalBest();
-        CheckForTrackRecord();
+        // A K.O. race records no time, so it stores no personal best or track record.
+        if (Player.gameMode != GameMode.KO)
+        {
+            CheckPersonalBest();
+            CheckForTrackRecord();
+        }
         Player.AddPoints(PointsForRace);
         Time.timeScale = UNFREEZE;
         LapTrigger.currentLap = NO_POINTS_EARNED;
@@ -502,6 +506,7 @@ public class EndGameManager : MonoBehaviour
             GhostCarManager.GetComponent<GhostCarManager>().Save();
         }
 
+        ModeSelectionButtonHandler.isBackToMainMenuUsed = true;
         SceneManager.LoadScene(MODE_SELECTION_SCENE_ID);
     }
     /// <summary>

@@ -35,6 +35,10 @@ public class GhostCarManager : MonoBehaviour
     /// </summary>
     private const string MINIMAP_GHOST_DOT_PATH = "Materials/MinimapGhostMat";
     /// <summary>
+    /// Resources path of the car prefabs from which ghost's car is picked.
+    /// </summary>
+    private const string CAR_PREFABS_PATH = "Prefabs/Cars";
+    /// <summary>
     /// Car copy index separator.
     /// </summary>
     private const char CAR_COPY_SPLIT_SEPARATOR = '(';
@@ -48,7 +52,7 @@ public class GhostCarManager : MonoBehaviour
     /// </summary>
     public Transform GhostCar;
     /// <summary>
-    /// Contains all possible cars from which ghost's car is picked.
+    /// Contains the profile's own cars; ghost's car is picked from the car prefabs in Resources.
     /// </summary>
     public Transform PrefabsList;
     /// <summary>
@@ -228,12 +232,12 @@ public class GhostCarManager : MonoBehaviour
     /// </summary>
     private void InitializeGhostCar()
     {
-        for (int i = 0; i < PrefabsList.childCount; i++)
+        foreach (GameObject prefab in Resources.LoadAll<GameObject>(CAR_PREFABS_PATH))
         {
-            string nameWithoutIndex = PrefabsList.GetChild(i).name.Substring(4, PrefabsList.GetChild(i).name.Length - 4).Split(CAR_COPY_SPLIT_SEPARATOR)[0];
+            string nameWithoutIndex = prefab.name.Substring(4, prefab.name.Length - 4).Split(CAR_COPY_SPLIT_SEPARATOR)[0];
             if (nameWithoutIndex.Contains(ghostCarName))
             {
-                Instantiate(PrefabsList.GetChild(i), GhostCar);
+                Instantiate(prefab, GhostCar);
                 break;
             }
         }

@@ -36,8 +36,8 @@ public class MinimapManager : MonoBehaviour
         lineRenderer = GetComponent<LineRenderer>();
         trackPath = transform;
 
-        // sets the number of segments that make up the line.
-        lineRenderer.positionCount = trackPath.childCount + 1;
+        // sets the number of points that make up the line; a circular path gets one more to close it.
+        lineRenderer.positionCount = trackPath.childCount + (GetComponent<TrackPath>().isCircle ? 1 : 0);
 
         for (int i = 0; i < trackPath.childCount; i++)
         {

@@ -87,8 +87,8 @@ public static class Player
     }
 
     /// <summary>
-    /// The second attribute is kept as the raw stored text, so an unraced track loaded from storage
-    /// reads "0" here, while UnlockTrack puts NOT_RACED_INFO in the dictionary.
+    /// The second attribute is kept as the stored text, except that an unraced track's "0" reads
+    /// NOT_RACED_INFO, as UnlockTrack puts it in the dictionary.
     /// </summary>
     private static void FillTrackList()
     {
@@ -98,7 +98,8 @@ public static class Player
         {
             foreach (XmlElement node in trackNodeList)
             {
-                trackList.Add(node.Attributes[TRACK_ID_ATTRIBUTE].Value, node.Attributes[TRACK_PERSONAL_RECORD_ATTRIBUTE].Value);
+                string bestTime = node.Attributes[TRACK_PERSONAL_RECORD_ATTRIBUTE].Value;
+                trackList.Add(node.Attributes[TRACK_ID_ATTRIBUTE].Value, bestTime == DEFAULT_XML ? NOT_RACED_INFO : bestTime);
             }
         }
     }

@@ -44,10 +44,9 @@ public class UpgradeManager : MonoBehaviour
     private string CarName;
     private string upgradeOperator;
 
-    private void Start()
+    private void OnEnable()
     {
-        // Start runs only on the first activation of this object, so CarName and the slider values
-        // are read once and reused when the panel reopens.
+        // Read each time the panel opens, so it shows the current car and its purchased levels.
         CarName = CarSelection.CarFullName.Split(CAR_NAME_SPLIT_SEPARATOR)[0];
         FillSlidersValues();
     }

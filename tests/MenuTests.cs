@@ -270,7 +270,7 @@ public class MenuTests : GameTest
         Assert.Equal((10, 0, 250), (Player.GetMaxSpeedUpgrade("Alpha"), Player.GetTorgueUpgrade("Alpha"), Player.GetBrakeUpgrade("Alpha")));
         Assert.False(Player.IsCarUnlocked("Bravo"));
         Assert.Equal(70.25, double.Parse(Player.trackList["CoastTrack"]));
-        Assert.Equal("0", Player.trackList["CircleTrack"]);
+        Assert.Equal("Not Raced Yet", Player.trackList["CircleTrack"]);
         Assert.Equal(2, Player.trackList.Count);
     }
 }

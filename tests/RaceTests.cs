@@ -26,6 +26,9 @@ public class RaceTests : GameTest
         Assert.Equal(line.GetPosition(0), line.GetPosition(scene.Path.childCount));
         Host.Frames(10);
         Assert.True(Vector3.Distance(scene.Chase.transform.position, player.Find("CameraFollow").position) < 0.1f);
+        scene = TrackScene.Start(GameMode.RACE, "CoastTrack");
+        Host.Frame();
+        Assert.Equal(scene.Path.childCount, scene.Path.GetComponent<LineRenderer>().positionCount);
     }
 }
 

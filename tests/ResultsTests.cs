@@ -187,7 +187,11 @@ public class ResultsTests : GameTest
     [Fact]
     public void PointToPointRaceEndsAtItsEnd()
     {
-        TrackScene scene = Race(GameMode.TIME, "CoastTrack");
+        TrackScene scene = TrackScene.Start(GameMode.TIME, "CoastTrack");
+        // The profile loaded again from its stored XML, where the unraced track's best is "0".
+        Player.FillInfo();
+        Go(scene);
+        Assert.Equal("", Text(scene.Clock.PersonalBestPanel));
         Cross(scene);
         Assert.True(LapTrigger.isFinished);
         Assert.True(scene.EndGame.gameObject.activeSelf);
@@ -197,6 +201,7 @@ public class ResultsTests : GameTest
     public void KnockOutRemovesTheLastComputerCarAndEndsWhenThePlayerIsLast()
     {
         TrackScene scene = Race(GameMode.KO);
+        Player.SetNewRecord(58.5);
         Transform[] ai = Ai(scene);
         Assert.Equal(3, ai.Length);
         foreach (Transform car in ai)
@@ -219,6 +224,11 @@ public class ResultsTests : GameTest
         Assert.True(scene.EndGame.KOInfo.activeSelf);
         Assert.True(On(scene.EndGame.EliminatedBeforeLastText));
         Assert.Equal("100", scene.EndGame.Points.text);
+        scene.EndGame.BackToMenu();
+        string profile = PlayerPrefs.GetString("Racer");
+        Assert.Contains("points=\"1100\"", profile);
+        Assert.Contains("bestTime=\"58.5\"", profile);
+        Assert.False(PlayerPrefs.HasKey("CircleTrack-K.O. Mode"));
     }
 
     [Fact]
@@ -277,6 +287,8 @@ public class ResultsTests : GameTest
         Host.Frame();
         Assert.Equal(4, SceneManager.GetActiveScene().buildIndex);
         Assert.Equal(1f, Time.timeScale);
+        Assert.True(ModeSelectionButtonHandler.isBackToMainMenuUsed);
+        ModeSelectionButtonHandler.isBackToMainMenuUsed = false;
         Assert.Equal($"{time}\nRacer\nAlpha-Blue", PlayerPrefs.GetString("CircleTrack-Race Mode"));
         string profile = PlayerPrefs.GetString("Racer");
         Assert.Contains("points=\"1300\"", profile);
@@ -389,6 +401,14 @@ public class ResultsTests : GameTest
         Host.Frame();
         Assert.Equal(lap, LapTrigger.currentLap);
         Assert.Equal(0, ghost.GetComponent<CheckpointManager>().checkpointPassedID);
+        // A profile that owns only another car sees the ghost, and its faster run replaces it.
+        scene = TrackScene.Start(GameMode.TIME, "CircleTrack", "Bravo-Green");
+        Go(scene);
+        Assert.StartsWith("Car_Alpha-Blue", scene.GhostCars.GetChild(0).name);
+        TimeRun(scene, 70);
+        Assert.StartsWith("Car_Bravo-Green", scene.GhostCars.GetChild(0).name);
+        Host.Frames(4);
+        Assert.Equal(new Vector3(0f, 0f, 200f), scene.GhostCars.GetChild(0).position);
     }
 
     [Fact]

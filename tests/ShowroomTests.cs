@@ -142,6 +142,13 @@ public class ShowroomTests : GameTest
         Assert.False(upgrade.gameObject.activeSelf);
         Host.Frame();
         AssertStats(200, 450, 3000, 30, "FRONT");
+        showroom.Upgrade();
+        Host.Frame();
+        Press(upgrade.MaxSpeedButton_Up, () => upgrade.MaxSpeedUpgrade(1));
+        upgrade.Exit();
+        showroom.Upgrade();
+        Host.Frame();
+        Assert.Equal((0f, 50f), (upgrade.MaxSpeedSlider.value, upgrade.TorgueSlider.value));
     }
 
     [Fact]
