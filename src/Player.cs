@@ -237,14 +237,8 @@ public static class Player
         return trackList.ContainsKey(id);
     }
 
-    /// <summary>
-    /// The in-memory time is overwritten on every call, even when slower; only the stored value
-    /// keeps the best.
-    /// </summary>
     public static void SetNewRecord(double time)
     {
-        trackList[SelectedTrackId] = time.ToString();
-
         XmlNodeList trackNodeList = player.DocumentElement.GetElementsByTagName(TRACK_TAG);
 
         foreach (XmlElement node in trackNodeList)
@@ -260,6 +254,7 @@ public static class Player
                 if (currentBest == DEFAULT || currentBest > time)
                 {
                     node.Attributes[TRACK_PERSONAL_RECORD_ATTRIBUTE].Value = time.ToString();
+                    trackList[SelectedTrackId] = time.ToString();
                 }
                 break;
             }

@@ -421,6 +421,7 @@ public class ResultsTests : GameTest
         TimeRun(scene, 100);
         Assert.StartsWith("80.0", PlayerPrefs.GetString("CircleTrack-Time Mode"));
         Assert.Contains("bestTime=\"80.0", PlayerPrefs.GetString("Racer"));
+        Assert.StartsWith("80.0", Player.trackList[Player.SelectedTrackId]);
         Assert.Equal(ghost, File.ReadAllBytes(GhostFile));
         TimeRun(scene, 70);
         Assert.StartsWith("70.0", PlayerPrefs.GetString("CircleTrack-Time Mode"));
