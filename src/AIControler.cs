@@ -287,7 +287,7 @@ public class AIControler : AbstractAIControler
                 {
                     speed = hit.collider.gameObject.GetComponent<CarManager>().currentSpeed;
                 }
-                else if (hit.collider.transform.parent.Find(LIGHTS_NAME) != null)
+                else if (hit.collider.transform.parent != null && hit.collider.transform.parent.Find(LIGHTS_NAME) != null)
                 {
                     speed = hit.collider.transform.parent.GetComponent<CarManager>().currentSpeed;
                 }
@@ -342,7 +342,7 @@ public class AIControler : AbstractAIControler
                 {
                     speed = hit.collider.transform.GetComponent<CarManager>().currentSpeed;
                 }
-                else if (hit.collider.transform.parent.Find(LIGHTS_NAME) != null)
+                else if (hit.collider.transform.parent != null && hit.collider.transform.parent.Find(LIGHTS_NAME) != null)
                 {
                     speed = hit.collider.transform.parent.GetComponent<CarManager>().currentSpeed;
                 }
@@ -381,8 +381,8 @@ public class AIControler : AbstractAIControler
         }
 
         // A zero sum means nothing reacted or both sides cancelled; then a fixed 3-unit straight
-        // ray from the left corner decides, and a hit turns fully by the sign of the hit normal's
-        // world x and brakes hard.
+        // ray from the left corner decides, and a hit turns fully to the side, left or right of
+        // the car itself, that the hit normal points to and brakes hard.
         if (avoidSensitivity == NONE)
         {
             if (Physics.Raycast(sensorStartPosition, transform.forward, out hit, SENSEOR_LENGHT))
@@ -390,7 +390,7 @@ public class AIControler : AbstractAIControler
                 if (!hit.transform.tag.Equals(TERRAIN_TAG) && !hit.transform.tag.Equals(TRIGGER))
                 {
                     avoiding = true;
-                    avoidSensitivity += (hit.normal.x < 0) ? LEFT : RIGHT;
+                    avoidSensitivity += (Vector3.Dot(hit.normal, transform.right) < 0) ? LEFT : RIGHT;
                     Debug.DrawLine(sensorStartPosition, hit.point);
 
                     brakeForce = BIG_BRAKE_FORCE;

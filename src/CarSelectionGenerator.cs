@@ -1,8 +1,8 @@
 /*
  * Builds the 3D showroom content for car selection. Awake loads every car prefab under
- * Resources/Prefabs/Cars, turns on gravity, hides the WheelSmoke child and disables all scripts
- * before making a child copy. It then enables CarSelection, whose Start calls SeperateCarsColors.
- * That method renames each child to "Name-Color" and groups the children by model into
+ * Resources/Prefabs/Cars, makes a child copy of each, then turns on the copy's gravity, hides its
+ * WheelSmoke child and disables all its scripts. It then enables CarSelection, whose Start calls
+ * SeperateCarsColors. That method renames each child to "Name-Color" and groups the children by model into
  * CarSelection.carsColors. The rename has to happen before grouping, because the match uses the
  * text before '-'.
  */
@@ -25,10 +25,11 @@ public class CarSelectionGenerator : MonoBehaviour
     private void Awake()
     {
         GameObject[] cars = Resources.LoadAll<GameObject>(CAR_PREFABS_PATH);
-        foreach (GameObject car in cars)
+        foreach (GameObject prefab in cars)
         {
-            // These changes are made to the loaded prefab before Instantiate, so each copy starts
-            // with them.
+            // These changes are made to the copy, so the loaded prefab stays as it was for the
+            // race scenes that load it later.
+            GameObject car = Instantiate(prefab, transform);
             car.GetComponent<Rigidbody>().useGravity = true;
             car.transform.Find(WHEEL_SMOKE_KEY).gameObject.SetActive(false);
 
@@ -39,7 +40,6 @@ public class CarSelectionGenerator : MonoBehaviour
                 // visuals for display.
                 script.enabled = false;
             }
-            Instantiate(car, transform);
         }
         // CarSelection is enabled last, so its Start sees all the instantiated children.
         GetComponent<CarSelection>().enabled = true;

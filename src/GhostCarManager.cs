@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Formats.Nrbf;
 using System.Collections.Generic;
 using System.IO;
 using System.Collections;
@@ -42,6 +43,11 @@ public class GhostCarManager : MonoBehaviour
     /// Car copy index separator.
     /// </summary>
     private const char CAR_COPY_SPLIT_SEPARATOR = '(';
+    /// <summary>
+    /// Fields under which a saved list keeps its items and their count.
+    /// </summary>
+    private const string LIST_ITEMS_KEY = "_items";
+    private const string LIST_SIZE_KEY = "_size";
     /// <summary>
     /// Ghost car id.
     /// </summary>
@@ -342,9 +348,8 @@ public class GhostCarManager : MonoBehaviour
         string filePath = Application.persistentDataPath + GHOST_CAR_PATH_SEPARATOR + fileName;
         if (File.Exists(filePath))
         {
-            FileStream serializedFile = File.OpenRead(filePath);
-            BinaryFormatter binaryFormatter = new BinaryFormatter();
-            GhostData data = (GhostData)binaryFormatter.Deserialize(serializedFile);
+            using FileStream serializedFile = File.OpenRead(filePath);
+            GhostData data = ReadGhostData(NrbfDecoder.DecodeClassRecord(serializedFile));
             serializedFile.Close();
             ghostName = data.playerName;
             ghostCarName = data.carName;
@@ -355,5 +360,24 @@ public class GhostCarManager : MonoBehaviour
 
         ghostRawTime = float.MaxValue;
         return false;
+    }
+    /// <summary>
+    /// Takes a ghost record's values from the file's decoded records, so the file creates no
+    /// objects of the types it names.
+    /// </summary>
+    /// <param name="record">Decoded GhostData record.</param>
+    /// <returns>The ghost record.</returns>
+    private static GhostData ReadGhostData(ClassRecord record)
+    {
+        ClassRecord list = record.GetClassRecord(nameof(GhostData.data));
+        SZArrayRecord<SerializationRecord> items = (SZArrayRecord<SerializationRecord>)list.GetArrayRecord(LIST_ITEMS_KEY);
+        List<Node> nodes = items.GetArray().Take(list.GetInt32(LIST_SIZE_KEY)).Cast<ClassRecord>()
+            .Select(node => new Node(
+                node.GetSingle(nameof(Node.xV)), node.GetSingle(nameof(Node.yV)), node.GetSingle(nameof(Node.zV)),
+                node.GetSingle(nameof(Node.xQ)), node.GetSingle(nameof(Node.yQ)), node.GetSingle(nameof(Node.zQ)),
+                node.GetSingle(nameof(Node.wQ)), node.GetBoolean(nameof(Node.isBrake))))
+            .ToList();
+        return new GhostData(record.GetString(nameof(GhostData.playerName)), record.GetString(nameof(GhostData.carName)),
+            record.GetDouble(nameof(GhostData.rawTime)), nodes);
     }
 }

@@ -1,6 +1,7 @@
 /*
  * Button callbacks for the load-game screen: back to the start page, delete through
- * LoadGameManager, or load through it and then open mode selection.
+ * LoadGameManager, or load through it and, once it accepts the name and password, open mode
+ * selection.
  */
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -21,10 +22,12 @@ public class LoadGameButtonHandler : MonoBehaviour
 
     public void Load()
     {
-        // Load is called first so it finishes before the scene switches to mode selection.
-        loadGameManager.GetComponent<LoadGameManager>().Load();
-
-        SceneManager.LoadScene(MODE_SELECTION_SCENE_ID);
+        // Load is called first, and the scene switches to mode selection only when it accepted
+        // the name and password.
+        if (loadGameManager.GetComponent<LoadGameManager>().Load())
+        {
+            SceneManager.LoadScene(MODE_SELECTION_SCENE_ID);
+        }
     }
 
     public void Delete()

@@ -136,6 +136,20 @@ public class LoadGameManager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Checks the name and the password as they stand when a button is pressed, since Update checks
+    /// a field only once it loses focus.
+    /// </summary>
+    private bool CheckLogin()
+    {
+        CheckName();
+        if (isNameOK)
+        {
+            PasswordCheck();
+        }
+        return isNameOK && isPasswordOK;
+    }
+
     //funckije za clear-ovanje skocnih info pop-up-ova
     private void ClearNameBuble()
     {
@@ -155,16 +169,24 @@ public class LoadGameManager : MonoBehaviour
     }
 
     //metoda za ucitavanje igrice 
-    public void Load()
+    public bool Load()
     {
+        if (!CheckLogin())
+        {
+            return false;
+        }
         //Ovo znaci dovrsetak ras setupa za taj player objekat
         Player.FillInfo();
-
+        return true;
     }
 
     //metoda za brisanje igrice
     public void Delete()
     {
+        if (!CheckLogin())
+        {
+            return;
+        }
         // Removes the whole profile stored under the name, then clears both fields so the deleted
         // name can't be reused at once.
         PlayerPrefs.DeleteKey(NameField.text);

@@ -77,6 +77,10 @@ public class ReplayManager : MonoBehaviour
     private double raceTime;
 
     private List<Transform> CarsList;
+    /// <summary>
+    /// The running playback, stopped before another starts so only one steps the index.
+    /// </summary>
+    private Coroutine playback;
 
     // Start is called before the first frame update
     void Start()
@@ -185,7 +189,11 @@ public class ReplayManager : MonoBehaviour
     private void PlayRecord()
     {
         Time.timeScale = 1f;
-        StartCoroutine(PlayRecordedData());
+        if (playback != null)
+        {
+            StopCoroutine(playback);
+        }
+        playback = StartCoroutine(PlayRecordedData());
     }
 
     private void PrepareCarsToBePlayed()

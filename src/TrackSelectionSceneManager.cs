@@ -88,8 +88,8 @@ public class TrackSelectionSceneManager : MonoBehaviour
     //update button-a u sladu sa prihodima i rashodima
     private void Update()
     {
-        // In KO mode a circular track can be raced even while it is locked.
-        RaceButton.interactable = Player.IsTrackUnlocked(TrackData.Name) || ( TrackData.isTrackCircular && Player.gameMode == GameMode.KO);   
+        // Only an unlocked track can be raced, and in KO mode only a circular one.
+        RaceButton.interactable = Player.IsTrackUnlocked(TrackData.Name) && ( TrackData.isTrackCircular || Player.gameMode != GameMode.KO);   
     }
 
     //metoda se poziva da se sve fili-e u skladum sa izmenama iz slider-a. ema skladu sa promenom stazu

@@ -58,7 +58,7 @@ public class UpgradeManager : MonoBehaviour
         if (currentUpgradeValue != NONE)
         {
             // With 1000 points and a pending cost of 150 the text reads "1000 - 150".
-            remainingPoints.text = Player.Points.ToString() + SPACE + upgradeOperator + SPACE + currentUpgradeValue.ToString();
+            remainingPoints.text = Player.Points.ToString() + SPACE + upgradeOperator + SPACE + Mathf.Abs(currentUpgradeValue).ToString();
         }
         else
         {

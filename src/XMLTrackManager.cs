@@ -64,8 +64,7 @@ public class XmlTrackManager
         }
         else
         {
-            // The exception is created but not thrown, so a duplicate name is silently ignored.
-            new Exception(ERROR_TRACK_ALREADY_REGISTERED);
+            throw new Exception(ERROR_TRACK_ALREADY_REGISTERED);
         }
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using System.Xml;
 
@@ -99,8 +100,9 @@ public class XmlCarManager
     public void CheckAndAddColorToList(CarColor data, string name)
     {
         XmlNode node;
-        // The name check sets carName, which IsColorAlreadyRegistered uses to find the car.
-        if (IsCarNameValid(name) && !IsColorAlreadyRegistered(data.Color, out node))
+        // The name check sets carName, which IsColorAlreadyRegistered uses to find the car; a
+        // car that is not in the catalogue gets nothing.
+        if (IsCarNameValid(name) && !IsColorAlreadyRegistered(data.Color, out node) && node != null)
         {
             AddColor(data, node);
             carInfo.Save("Assets/Resources/DataFile/CarsList.xml");
@@ -191,6 +193,8 @@ public class XmlCarManager
                 OriginalValue = int.Parse(node.ChildNodes[UPGRAGE_INFO_CHILD].ChildNodes[BRAKE_CHILD].Attributes[ORIGINAL_VALUE_UPGRADE_ATTRIBUTE].Value),
 
             },
+            CarColorsList = node.LastChild.ChildNodes.Cast<XmlNode>()
+                .Select(color => new CarColor(color.Attributes[CAR_COLOR_ATTRIBUTE].Value)).ToList(),
         };
     }
 

@@ -16,7 +16,7 @@ public class CatalogueTests : GameTest
         new CarUpgrade(70, 15, 300, 280), new CarUpgrade(350, 60, 320, 700), new CarUpgrade(2500, 400, 90, 4500),
         new List<CarColor> { new CarColor("Yellow") });
 
-    // Reads the saved file itself, for what the scripts never read back (colours, duplicate entries).
+    // Reads the saved file itself, to see just what was written (colours in order, duplicate entries).
     private static string[] Saved(string file, string path)
     {
         XmlDocument saved = new XmlDocument();
@@ -71,6 +71,8 @@ public class CatalogueTests : GameTest
         Assert.Null(reloaded.TryGetCarValues("Charlie", true).CarName);
         Assert.Equal("Alpha", reloaded.TryGetCarValues("Alpha", true).CarName);
         Assert.False(reloaded.TryDeleteCar("Charlie"));
+        reloaded.CheckAndAddColorToList(new CarColor("White"), "Charlie");
+        Assert.Empty(Colours("Charlie"));
     }
 
     [Fact]
@@ -100,10 +102,10 @@ public class CatalogueTests : GameTest
         Assert.Equal(new[] { "Blue", "Red" }, Colours("Alpha"));
         Assert.Equal(new[] { "Alpha", "Bravo" }, Saved("CarsList.xml", "//car/@Name"));
 
-        new XmlTrackManager().CheckAndAddTrack(new XmlTrackData
+        Assert.Throws<Exception>(() => new XmlTrackManager().CheckAndAddTrack(new XmlTrackData
         {
             Name = "circletrack", Price = 9, isTrackCircular = false, RaceMode = Mode("1st", 1), TimeMode = Mode("1st", 1)
-        });
+        }));
         Assert.Equal(new[] { "CircleTrack", "CoastTrack" }, Saved("TrackList.xml", "//track/@Name"));
     }
 }

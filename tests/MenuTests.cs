@@ -78,6 +78,16 @@ public class MenuTests : GameTest
         Host.Frame();
     }
 
+    /// <summary>
+    /// Types into a field and keeps the focus there, as when a button is pressed straight after.
+    /// </summary>
+    private static void TypeAndStay(InputField field, string text)
+    {
+        Host.Focus(field, true);
+        field.text = text;
+        Host.Frame();
+    }
+
     private static int Scene => SceneManager.GetActiveScene().buildIndex;
 
     private void CreateProfile(string name, string password)
@@ -166,6 +176,12 @@ public class MenuTests : GameTest
         Type(loadGame.PasswordField, "bad");
         Assert.True(loadGame.PasswordFieldBuble.activeSelf);
         Assert.False(loadGame.LoadButton.interactable);
+        TypeAndStay(loadGame.PasswordField, "bad");
+        Assert.True(loadGame.LoadButton.interactable);
+        loadGameButtons.Load();
+        Host.Frame();
+        Assert.Equal((3, ""), (Scene, loadGame.PasswordField.text));
+        Assert.Null(Player.carList);
         Type(loadGame.PasswordField, "pw1");
         Host.Frame();
         Assert.True(loadGame.LoadButton.interactable);
@@ -184,6 +200,10 @@ public class MenuTests : GameTest
     {
         CreateProfile("Ann", "pw1");
         EnterLogin("Ann", "pw1");
+        TypeAndStay(loadGame.PasswordField, "bad");
+        loadGameButtons.Delete();
+        Assert.True(PlayerPrefs.HasKey("Ann"));
+        Type(loadGame.PasswordField, "pw1");
         Assert.True(loadGame.DeleteButton.interactable);
         loadGameButtons.Delete();
         Assert.False(PlayerPrefs.HasKey("Ann"));

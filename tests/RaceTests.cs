@@ -186,6 +186,14 @@ public class DrivingTests : GameTest
         Host.Frames(2);
         Assert.True(manager.isAIBrake);
         Assert.True(manager.frontWheels.All(w => w.steerAngle < 0f && w.brakeTorque == 1000f));
+        BoxCollider wall = Make("Wall").AddComponent<BoxCollider>();
+        wall.size = new Vector3(1f, 10f, 40f);
+        wall.transform.position = new Vector3(203.5f, 0f, 200f);
+        ai.position = new Vector3(200f, ai.position.y, 200f);
+        ai.rotation = Quaternion.Euler(0f, 150f, 0f);
+        ai.GetComponent<Rigidbody>().velocity = Vector3.zero;
+        Host.Frame();
+        Assert.Equal(1f, Field<float>(driver, "avoidSensitivity"));
         ai.GetComponent<Rigidbody>().velocity = Vector3.zero;
         ai.position = new Vector3(-60f, 0f, 200f);
         Host.Frames(160);

@@ -344,6 +344,9 @@ public class ResultsTests : GameTest
         Assert.Equal(23, replay.VideoSlider.value);
         Assert.Equal("00:00.4", replay.VideoText.text);
         Assert.Equal(player.position + new Vector3(0f, 2f, -7f), replay.Camera.position);
+        replay.Restart();
+        Host.Frames(23);
+        Assert.Equal(23, replay.VideoSlider.value);
         replay.PlayOrStop();
         Host.Frames(5);
         Assert.Equal(0f, Time.timeScale);

@@ -44,6 +44,8 @@ public class ShowroomTests : GameTest
         Transform shown = cars.Find("Alpha-Blue");
         Assert.All(shown.GetComponentsInChildren<MonoBehaviour>(), s => Assert.False(s.enabled));
         Assert.True(shown.GetComponent<Rigidbody>().useGravity && !shown.Find("WheelSmoke").gameObject.activeSelf);
+        GameObject prefab = Resources.LoadAll<GameObject>("Prefabs/Cars")[0];
+        Assert.True(!prefab.GetComponent<Rigidbody>().useGravity && prefab.transform.Find("WheelSmoke").gameObject.activeSelf);
         Assert.NotEqual(0f, selection.platform.transform.eulerAngles.y);
         Assert.Equal(("Alpha", "Blue", "Alpha-Blue"), (Text(selection, "carName"), Text(selection, "colorName"), Player.SelectedCarId));
         Assert.True(Player.IsCarUnlocked("Alpha"));
@@ -232,21 +234,22 @@ public class ShowroomTests : GameTest
         Host.Frame();
         Assert.Equal("CoastTrack", SceneManager.GetActiveScene().name);
 
-        NewProfile("Ann", GameMode.KO);
+        Player.gameMode = GameMode.KO;
         Host.Load(6);
         Host.Frame();
-        Assert.True(tracks.RaceButton.interactable);
-        carousel.Move(1);
-        Host.Frame();
+        Assert.Equal("CoastTrack", carousel.trackName.text);
         Assert.True(tracks.KOModeWarningPanel.activeSelf);
         Assert.False(tracks.RaceButton.interactable);
+        carousel.Move(1);
+        Host.Frame();
+        Assert.True(tracks.RaceButton.interactable);
         tracks.Back();
         Host.Frame();
         Assert.Equal(5, SceneManager.GetActiveScene().buildIndex);
     }
 
     [Fact]
-    public void UnlockedModelsAndTracksComeFirstAndKOOpensALockedCircularTrack()
+    public void UnlockedModelsAndTracksComeFirstAndKOKeepsALockedCircularTrackClosed()
     {
         NewProfile("Ann", GameMode.RACE);
         Host.RegisterPrefab("Prefabs/Cars/Aaa_Bravo-Green", () => Cars.Build("Aaa_Bravo-Green"));
@@ -263,7 +266,7 @@ public class ShowroomTests : GameTest
         Player.gameMode = GameMode.KO;
         carousel.Move(1);
         Host.Frame();
-        Assert.True(tracks.RaceButton.interactable && !Player.IsTrackUnlocked("CircleTrack"));
+        Assert.False(tracks.RaceButton.interactable || Player.IsTrackUnlocked("CircleTrack"));
     }
 
     [Fact]

@@ -275,6 +275,11 @@ namespace UnityEngine
         {
             return Engine.StartCoroutine(this, routine);
         }
+
+        public void StopCoroutine(Coroutine routine)
+        {
+            Engine.coroutines.Remove(routine);
+        }
     }
 
     public class ScriptableObject : Object
