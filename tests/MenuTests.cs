@@ -71,9 +71,7 @@ public class MenuTests : GameTest
     /// </summary>
     private static void Type(InputField field, string text)
     {
-        Host.Focus(field, true);
-        field.text = text;
-        Host.Frame();
+        TypeAndStay(field, text);
         Host.Focus(field, false);
         Host.Frame();
     }
