@@ -85,7 +85,7 @@ public class CarGeneratorManager : MonoBehaviour
     private void GenerateAICars(int n)
     {
 
-        System.Random ReferenceBrain = new System.Random();
+        System.Random random = new System.Random();
 
         //for n mora da bude =< broja znacka na pis-u, a sa + dela, n mora da bude  =< broj car-ova - 1, zbog igrica
         //registruje se sa igraca
@@ -93,7 +93,7 @@ public class CarGeneratorManager : MonoBehaviour
         {
             // Prefabs are picked at random with repeats allowed, and the indexes are kept in
             // carsGeneratedIndexes.
-            int index = ReferenceBrain.Next(0, CarPrefabs.childCount);
+            int index = random.Next(0, CarPrefabs.childCount);
             Transform aiCar = CarPrefabs.GetChild(index);
             carsGeneratedIndexes.Add(index);
             //kastovanje datog (trenutnog aja) za ai

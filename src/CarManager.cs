@@ -160,8 +160,8 @@ public class CarManager : MonoBehaviour
     /// <summary>
     /// Rev-limiter latch in EnginePower; stays set until rpm drops below maxRPM - 450.
     /// </summary>
-    private bool flag;
-    private bool test;
+    private bool isRevLimiterOn;
+    private bool isRpmFalling;
     /// <summary>
     /// Engine rpm from the previous physics step.
     /// </summary>
@@ -334,12 +334,11 @@ public class CarManager : MonoBehaviour
 
         if (!inputManager.isHandBrake)
         {
-            float value;
             // Without the hand brake all four wheels get one slip value that rises with speed:
             // currentSpeed 100, topSpeed 200 and multiplier 0.5 give 100 * 0.5 / 200 + 1 = 1.25.
-            forwardFriction.extremumSlip = value = forwardFriction.asymptoteSlip =
+            forwardFriction.extremumSlip = forwardFriction.asymptoteSlip =
                 currentSpeed * handBrakeFrictionMultiplayer / topSpeed + 1;
-            sidewayFriction.extremumSlip = value = sidewayFriction.asymptoteSlip =
+            sidewayFriction.extremumSlip = sidewayFriction.asymptoteSlip =
                 currentSpeed * handBrakeFrictionMultiplayer / topSpeed + 1;
 
             foreach (WheelCollider wheel in frontWheels)
@@ -356,15 +355,14 @@ public class CarManager : MonoBehaviour
         }
         else
         {
-            float value;
             // With the hand brake, slip eases from the front wheel's forward asymptote toward KPH
             // times the multiplier, e.g. 40 at 80 km/h; the back wheels get this value on both
             // curves.
             forwardFriction.extremumSlip =
-                value = sidewayFriction.extremumSlip = sidewayFriction.asymptoteSlip =
+                sidewayFriction.extremumSlip = sidewayFriction.asymptoteSlip =
                 Mathf.SmoothDamp(forwardFriction.asymptoteSlip, KPH * handBrakeFrictionMultiplayer, ref velocity, driftSmothFactor);
 
-            forwardFriction.asymptoteSlip = value = forwardFriction.extremumSlip = value;
+            forwardFriction.asymptoteSlip = forwardFriction.extremumSlip;
 
             foreach (WheelCollider wheel in backWheels)
             {
@@ -375,8 +373,8 @@ public class CarManager : MonoBehaviour
 
             // Front wheels then get a fixed slip of 1.1 on both curves, written after the back
             // wheels.
-            forwardFriction.extremumSlip = value = forwardFriction.asymptoteSlip = LOCK_WHEEL;
-            sidewayFriction.extremumSlip = value = sidewayFriction.asymptoteSlip = LOCK_WHEEL;
+            forwardFriction.extremumSlip = forwardFriction.asymptoteSlip = LOCK_WHEEL;
+            sidewayFriction.extremumSlip = sidewayFriction.asymptoteSlip = LOCK_WHEEL;
 
             foreach (WheelCollider wheel in frontWheels)
             {
@@ -435,15 +433,15 @@ public class CarManager : MonoBehaviour
 
         float velocity = NONE;
 
-        // Once rpm reaches maxRPM it is eased toward maxRPM - 500, and flag keeps this branch on
-        // until rpm falls below maxRPM - 450, e.g. 5150 with maxRPM 5600.
-        if (engineRPM >= maxRPM || flag)
+        // Once rpm reaches maxRPM it is eased toward maxRPM - 500, and isRevLimiterOn keeps this
+        // branch on until rpm falls below maxRPM - 450, e.g. 5150 with maxRPM 5600.
+        if (engineRPM >= maxRPM || isRevLimiterOn)
         {
             engineRPM = Mathf.SmoothDamp(engineRPM, maxRPM - SOFT_BRAKE,
                 ref velocity, SMOOTH_TIME);
 
-            flag = engineRPM >= maxRPM - 450f ? true : false;
-            test = lastValue > engineRPM ? true : false;
+            isRevLimiterOn = engineRPM >= maxRPM - 450f;
+            isRpmFalling = lastValue > engineRPM;
         }
         else
         {
@@ -452,7 +450,7 @@ public class CarManager : MonoBehaviour
             engineRPM = Mathf.SmoothDamp(engineRPM, (RPM_OFFSET + Mathf.Abs(wheelRPM) * KM_QUOTIENT * gearRation[gearShifter]),
                 ref velocity, smoothTime);
 
-            test = false;
+            isRpmFalling = false;
         }
 
         // Hard ceiling at maxRPM + 1000.
@@ -469,21 +467,21 @@ public class CarManager : MonoBehaviour
         // Averages all four colliders, driven or not; the count guard yields 0 when both arrays
         // are empty.
         float sum = FIRST_INDEX;
-        int R = FIRST_INDEX;
+        int wheelCount = FIRST_INDEX;
 
         foreach (WheelCollider wheel in frontWheels)
         {
             sum += wheel.rpm;
-            R++;
+            wheelCount++;
         }
 
         foreach (WheelCollider wheel in backWheels)
         {
             sum += wheel.rpm;
-            R++;
+            wheelCount++;
         }
 
-        wheelRPM = (R != NONE) ? sum / R : NONE;
+        wheelRPM = (wheelCount != NONE) ? sum / wheelCount : NONE;
     }
 
     private void GearShift()
@@ -662,14 +660,14 @@ public class CarManager : MonoBehaviour
     private void SetUpGhostCar()
     {
         // Reads the tire arrays filled in Start, and each tire needs a Skidding component.
-        foreach (Transform transform in backTires)
+        foreach (Transform tire in backTires)
         {
-            transform.GetComponent<Skidding>().enabled = false;
+            tire.GetComponent<Skidding>().enabled = false;
         }
 
-        foreach (Transform transform in frontTires)
+        foreach (Transform tire in frontTires)
         {
-            transform.GetComponent<Skidding>().enabled = false;
+            tire.GetComponent<Skidding>().enabled = false;
         }
     }
 

@@ -22,8 +22,7 @@ public class CheckpointManager : MonoBehaviour
     #region Checkpoints
     private Transform checkpoints;
 
-    private List<Transform>
-                        checkpoinList;
+    private List<Transform> checkpointList;
     [HideInInspector]
     public int checkpointPassedID;
     [HideInInspector]
@@ -38,7 +37,7 @@ public class CheckpointManager : MonoBehaviour
     private void Start()
     {
         FindCheckpoints();
-        checkpoinList = new List<Transform>();
+        checkpointList = new List<Transform>();
         checkpointPassedID = 0;
         // Starts at -1, so the first wrap after the last checkpoint makes it 0.
         lap = -1;
@@ -46,7 +45,7 @@ public class CheckpointManager : MonoBehaviour
 
         for (int i = 0; i < checkpoints.childCount; i++)
         {
-            checkpoinList.Add(checkpoints.GetChild(i));
+            checkpointList.Add(checkpoints.GetChild(i));
         }
     }
 
@@ -60,21 +59,21 @@ public class CheckpointManager : MonoBehaviour
         // At most one checkpoint per frame. With three checkpoints, reaching 0, 1 and 2 moves the
         // index to 1, 2, then 0, which counts the lap.
         if (Vector3.Distance(transform.position,
-            checkpoinList[checkpointPassedID].position) < DISTANCE_FROM_WAYPOINT)
+            checkpointList[checkpointPassedID].position) < DISTANCE_FROM_WAYPOINT)
         {
             checkpointPassedID++;
-            checkpointPassedID %= checkpoinList.Count;
+            checkpointPassedID %= checkpointList.Count;
             if (checkpointPassedID == 0)
             {
                 lap++;
             }
             distanceToNearestCheckPoint = Vector3.Distance(transform.position,
-            checkpoinList[checkpointPassedID].position);
+            checkpointList[checkpointPassedID].position);
         }
         else
         {
             distanceToNearestCheckPoint = Vector3.Distance(transform.position,
-            checkpoinList[checkpointPassedID].position);
+            checkpointList[checkpointPassedID].position);
         }
     }
 

@@ -139,28 +139,28 @@ public class LapTrigger : MonoBehaviour
     /// </summary>
     private bool TryFindAndDestroyLastCar()
     {
-        Transform opstacle = null;
+        Transform lastCar = null;
         for (int i = 0; i < aiCars.childCount; i++)
         {
             // The first active car seeds the search for the minimum.
             if (aiCars.GetChild(i).gameObject.activeSelf)
             {
-                opstacle = aiCars.GetChild(i);
+                lastCar = aiCars.GetChild(i);
                 break;
             }
         }
 
         for (int i = 0; i < aiCars.childCount; i++)
         {
-            if (aiCars.GetChild(i).gameObject.activeSelf && opstacle.GetComponent<CheckpointManager>().passed > aiCars.GetChild(i).GetComponent<CheckpointManager>().passed)
+            if (aiCars.GetChild(i).gameObject.activeSelf && lastCar.GetComponent<CheckpointManager>().passed > aiCars.GetChild(i).GetComponent<CheckpointManager>().passed)
             {
-                opstacle = aiCars.GetChild(i);
+                lastCar = aiCars.GetChild(i);
             }
         }
 
-        if (playerCar.GetChild(0).GetComponent<CheckpointManager>().passed > opstacle.GetComponent<CheckpointManager>().passed)
+        if (playerCar.GetChild(0).GetComponent<CheckpointManager>().passed > lastCar.GetComponent<CheckpointManager>().passed)
         {
-            opstacle.gameObject.SetActive(false);
+            lastCar.gameObject.SetActive(false);
             return true;
         }
 

@@ -134,12 +134,12 @@ public class PlayerControler : AbstractPlayerControler
        
         // A GameObject has a single Transform, so this only tests the root's own name; when
         // nothing matches, parent stays the root.
-        Transform[] gameobjects = parent.GetComponents<Transform>();
-        for (int i = 0; i < gameobjects.Length; i++)
+        Transform[] transforms = parent.GetComponents<Transform>();
+        for (int i = 0; i < transforms.Length; i++)
         {
-            if (gameobjects[i].name.Contains(TRACK_FEATURES_NAME))
+            if (transforms[i].name.Contains(TRACK_FEATURES_NAME))
             {
-                parent = gameobjects[i];
+                parent = transforms[i];
                 return;
             }
         }
@@ -154,9 +154,9 @@ public class PlayerControler : AbstractPlayerControler
 
         foreach (Transform waypoint in path)
         {
-            Vector3 temp = waypoint.position - carCurrentPosition;
+            Vector3 offset = waypoint.position - carCurrentPosition;
             // Squared distances keep the same ordering as real distances and avoid a square root.
-            float distanceBetweenTwo = temp.sqrMagnitude;
+            float distanceBetweenTwo = offset.sqrMagnitude;
             // The strict comparison keeps the first waypoint on ties; with an empty path the
             // method returns null.
             if (distanceBetweenTwo < minDistance)

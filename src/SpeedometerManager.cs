@@ -19,7 +19,7 @@ public class SpeedometerManager : MonoBehaviour
     public Transform playerList;
 
     private GameObject player;
-    private float desiredPosition;
+    private float needleSweep;
     private float vehicleRPM;
     private float vehicleSpeed;
 
@@ -54,9 +54,9 @@ public class SpeedometerManager : MonoBehaviour
         }
         
         // Sweep of about 211 degrees; at 3500 RPM of 7000 the needle sits halfway, near -115.3.
-        desiredPosition = (START_POSITION - END_POSITION);
-        float temp = vehicleRPM / num;
-        float needleRotation = START_POSITION - temp * desiredPosition;
+        needleSweep = (START_POSITION - END_POSITION);
+        float rpmShare = vehicleRPM / num;
+        float needleRotation = START_POSITION - rpmShare * needleSweep;
         needle.transform.eulerAngles = new Vector3(0, 0, needleRotation);
     }
 }

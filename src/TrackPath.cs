@@ -42,10 +42,10 @@ public class TrackPath : MonoBehaviour
         List<Transform> path = new List<Transform>();
 
         // Includes all descendants in hierarchy order; only this transform itself is excluded.
-        Transform[] cur = GetComponentsInChildren<Transform>();
+        Transform[] descendants = GetComponentsInChildren<Transform>();
 
 
-        foreach (Transform item in cur)
+        foreach (Transform item in descendants)
         {
             if (item != transform)
             {

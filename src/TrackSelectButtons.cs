@@ -41,23 +41,23 @@ public class TrackSelectButtons : MonoBehaviour
 
         indexer = 0;
 
-        foreach (Texture2D in2d in allImages)
+        foreach (Texture2D texture in allImages)
         {
             // Only textures whose names contain "Track" or "track" count. Each texture's name is
             // also the track name and the scene name.
-            if (in2d.name.Contains(TRACK_KEY) || in2d.name.Contains(TRACK_KEY.ToLower()))
+            if (texture.name.Contains(TRACK_KEY) || texture.name.Contains(TRACK_KEY.ToLower()))
             {
-                if (in2d.name.Contains(TRACK_KEY) || in2d.name.Contains(TRACK_KEY.ToLower()))
+                if (texture.name.Contains(TRACK_KEY) || texture.name.Contains(TRACK_KEY.ToLower()))
                 {
-                    if(TrackSelectionSceneManager.isTrackUnlocked(in2d.name))
+                    if(TrackSelectionSceneManager.isTrackUnlocked(texture.name))
                     {
                         // Inserting at index 0 puts every unlocked track before the locked ones,
                         // so index 0 starts on an unlocked track whenever there is one.
-                        images.Insert(0, in2d);
+                        images.Insert(0, texture);
                     }
                     else
                     {
-                        images.Add(in2d);
+                        images.Add(texture);
                     }
                     
                 }

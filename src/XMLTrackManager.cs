@@ -52,8 +52,8 @@ public class XmlTrackManager
     public XmlTrackManager()
     {
         trackInfo = new XmlDocument();
-        TextAsset xmlCarsList = (TextAsset)Resources.Load(TRACK_LIST_FILE_NAME);
-        trackInfo.LoadXml(xmlCarsList.text);
+        TextAsset xmlTrackList = (TextAsset)Resources.Load(TRACK_LIST_FILE_NAME);
+        trackInfo.LoadXml(xmlTrackList.text);
     }
 
     public void CheckAndAddTrack(XmlTrackData data)
@@ -159,10 +159,10 @@ public class XmlTrackManager
         result.isLocked = bool.Parse(node.Attributes[IS_LOCKED_ATTRIBUTE].Value);
         result.isTrackCircular = bool.Parse(node.Attributes[IS_TRACK_CIRCULAR_ATTRIBUTE].Value);
 
-        TrackMode root;
+        TrackMode race;
         ExtractModeData(
-            (XmlElement)node.FirstChild.ChildNodes[RACE_MODE_CHILD], out root);
-        result.RaceMode = root;
+            (XmlElement)node.FirstChild.ChildNodes[RACE_MODE_CHILD], out race);
+        result.RaceMode = race;
 
         TrackMode time;
         ExtractModeData(
