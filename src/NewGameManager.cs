@@ -106,7 +106,7 @@ public class NewGameManager : MonoBehaviour
     //provera password-a
     private void PasswordCheck()
     {
-        isPasswordOK = Password.text.Length > MINIMAL_PASSWORD_LENGTH; ;
+        isPasswordOK = Password.text.Length > MINIMAL_PASSWORD_LENGTH;
         if (!isPasswordOK)
         {
             ShowPasswordWarning();

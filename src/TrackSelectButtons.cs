@@ -47,19 +47,15 @@ public class TrackSelectButtons : MonoBehaviour
             // also the track name and the scene name.
             if (texture.name.Contains(TRACK_KEY) || texture.name.Contains(TRACK_KEY.ToLower()))
             {
-                if (texture.name.Contains(TRACK_KEY) || texture.name.Contains(TRACK_KEY.ToLower()))
+                if(TrackSelectionSceneManager.isTrackUnlocked(texture.name))
                 {
-                    if(TrackSelectionSceneManager.isTrackUnlocked(texture.name))
-                    {
-                        // Inserting at index 0 puts every unlocked track before the locked ones,
-                        // so index 0 starts on an unlocked track whenever there is one.
-                        images.Insert(0, texture);
-                    }
-                    else
-                    {
-                        images.Add(texture);
-                    }
-                    
+                    // Inserting at index 0 puts every unlocked track before the locked ones, so
+                    // index 0 starts on an unlocked track whenever there is one.
+                    images.Insert(0, texture);
+                }
+                else
+                {
+                    images.Add(texture);
                 }
             }
 

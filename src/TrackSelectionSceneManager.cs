@@ -286,7 +286,6 @@ public class TrackSelectionSceneManager : MonoBehaviour
             if (record.Length == LENGHT_OF_RECORD_INFORMATION)
             {
                 PlayerNameText.text = record[1];
-                string[] p = PlayerPrefs.GetString(TrackData.Name).Split(BACKSLASH_KEY);
                 // double.Parse uses the current culture, so the stored seconds must match it.
                 double seconds = double.Parse(record[0]);
                 //prikaz ispda da pravi juncke od vrednosti menja na mm ss ms

@@ -4,21 +4,20 @@ namespace UnityStandardAssets.Water
 {
 	[ExecuteInEditMode]
 	[RequireComponent(typeof(WaterBase))]
-	public class Displace : UnityEngine.MonoBehaviour
+	public class Displace : MonoBehaviour
 	{
 		/// <summary>
 		/// Applies the keyword state that matches the component's enabled flag at load.
 		/// </summary>
 		public void Awake()
 		{
-			bool enabled = this.enabled;
 			if (enabled)
 			{
-				this.OnEnable();
+				OnEnable();
 			}
 			else
 			{
-				this.OnDisable();
+				OnDisable();
 			}
 		}
 
@@ -27,14 +26,14 @@ namespace UnityStandardAssets.Water
 		/// </summary>
 		public void OnEnable()
 		{
-			UnityEngine.Shader.EnableKeyword("WATER_VERTEX_DISPLACEMENT_ON");
-			UnityEngine.Shader.DisableKeyword("WATER_VERTEX_DISPLACEMENT_OFF");
+			Shader.EnableKeyword("WATER_VERTEX_DISPLACEMENT_ON");
+			Shader.DisableKeyword("WATER_VERTEX_DISPLACEMENT_OFF");
 		}
 
 		public void OnDisable()
 		{
-			UnityEngine.Shader.EnableKeyword("WATER_VERTEX_DISPLACEMENT_OFF");
-			UnityEngine.Shader.DisableKeyword("WATER_VERTEX_DISPLACEMENT_ON");
+			Shader.EnableKeyword("WATER_VERTEX_DISPLACEMENT_OFF");
+			Shader.DisableKeyword("WATER_VERTEX_DISPLACEMENT_ON");
 		}
 	}
 }
