@@ -154,7 +154,7 @@ public class AIControler : AbstractAIControler
             {
                 // Over the limit only the motor torque is cut; brake torque keeps its previous
                 // value.
-                wheel.motorTorque = 0;
+                wheel.motorTorque = NONE;
             }
         }
     }
@@ -188,7 +188,7 @@ public class AIControler : AbstractAIControler
             Vector3.RotateTowards(transform.forward, direction, MAX_RADIANS, NONE);
             transform.rotation = Quaternion.LookRotation(direction);
 
-            respawnCounter = 0;
+            respawnCounter = NONE;
         }
     }
 
@@ -225,8 +225,8 @@ public class AIControler : AbstractAIControler
         }
         else
         {
-            wheels[FIRST].steerAngle = 0;
-            wheels[SECOND].steerAngle = 0;
+            wheels[FIRST].steerAngle = NONE;
+            wheels[SECOND].steerAngle = NONE;
         }
 
         // Within 20 units the index jumps by two, skipping one waypoint; an index past the end is

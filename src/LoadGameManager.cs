@@ -88,7 +88,7 @@ public class LoadGameManager : MonoBehaviour
         //field upisalo otliznuto od praznog stringa, vec mora da se oslobodi i name field (ovim se 
         //obezbedjuje da se zna da je user validan, a bez ove provere se desava da se samo ispise neveraziti 
         //password bubble
-        if (isNameOK && !PasswordField.isFocused && isPasswordFieldActivated && PasswordField.text.Length > 0)
+        if (isNameOK && !PasswordField.isFocused && isPasswordFieldActivated && PasswordField.text.Length > MINIMAL_REQUIRED_LENGTH)
         {
             isPasswordFieldActivated = false;
             PasswordCheck();
@@ -99,8 +99,8 @@ public class LoadGameManager : MonoBehaviour
         }
 
         //button-i se pale/gase ako su sva potrebna polja popunjena,
-        LoadButton.interactable = PasswordField.text.Length > 0;
-        DeleteButton.interactable = PasswordField.text.Length > 0;
+        LoadButton.interactable = PasswordField.text.Length > MINIMAL_REQUIRED_LENGTH;
+        DeleteButton.interactable = PasswordField.text.Length > MINIMAL_REQUIRED_LENGTH;
     }
 
     //provera da li korisnick oime postoji

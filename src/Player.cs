@@ -71,7 +71,7 @@ public static class Player
             foreach (XmlElement node in carNodeList)
             {
                 Dictionary<string, int> carUpgrades = new Dictionary<string, int>();
-                string carName = node.Attributes[0].Value;
+                string carName = node.Attributes[CAR_NAME_ATTRIBUTE].Value;
                 carUpgrades.Add(
                     node.Attributes[MAX_SPEED_ATTRIBUTE].Name, 
                     int.Parse(node.Attributes[MAX_SPEED_ATTRIBUTE].Value));

@@ -177,18 +177,18 @@ public class ReplayManager : MonoBehaviour
 
         // Time scale is forced to 1 because playback steps only run with fixed updates, and the
         // end of playback sets it to 0.
-        Time.timeScale = 1f;
+        Time.timeScale = UNFREEZE;
 
         PrepareCarsToBePlayed();
 
         // Slider range is the sample count, so slider value equals the sample index.
-        VideoSlider.maxValue = CarsRecordsList[0].Count;
+        VideoSlider.maxValue = CarsRecordsList[PLAYER_CAR_ID].Count;
         PlayRecord();
     }
 
     private void PlayRecord()
     {
-        Time.timeScale = 1f;
+        Time.timeScale = UNFREEZE;
         if (playback != null)
         {
             StopCoroutine(playback);
@@ -198,7 +198,7 @@ public class ReplayManager : MonoBehaviour
 
     private void PrepareCarsToBePlayed()
     {
-        CarsList[0].GetComponent<AudioSource>().enabled = false;
+        CarsList[PLAYER_CAR_ID].GetComponent<AudioSource>().enabled = false;
 
         for (int i = 1; i < CarsList.Count; i++)
         {
@@ -288,7 +288,7 @@ public class ReplayManager : MonoBehaviour
             yield return new WaitForFixedUpdate();
         }
         // Freezes the game when playback ends or is paused.
-        Time.timeScale = 0f;
+        Time.timeScale = FREEZE;
     }
 
     public void PlayOrStop()

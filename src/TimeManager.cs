@@ -10,7 +10,7 @@ public class TimeManager : MonoBehaviour
 {
     private const string TIME_SPAN_REGEX = "mm':'ss'.'f";
 
-    private const string EMPTY = "Not Raced Yet";
+    private const string NOT_RACED_INFO = "Not Raced Yet";
     private const string LAP_KEY = "Lap";
 
     private const char BLANK = ' ';
@@ -91,7 +91,7 @@ public class TimeManager : MonoBehaviour
         if (Player.trackList.ContainsKey(Player.SelectedTrackId))
         {
             // The placeholder text marks a track never raced and cannot be parsed.
-            if (Player.trackList[Player.SelectedTrackId] != EMPTY)
+            if (Player.trackList[Player.SelectedTrackId] != NOT_RACED_INFO)
             {
                 double personalBet = double.Parse(Player.trackList[Player.SelectedTrackId]);
                 PersonalBestPanel.GetComponent<Text>().text = TimeSpan.FromSeconds(personalBet).ToString(TIME_SPAN_REGEX);

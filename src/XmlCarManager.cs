@@ -133,7 +133,7 @@ public class XmlCarManager
     /// </summary>
     public XmlCarData TryGetCarValues(string name, bool rawName)
     {
-        string value = "";
+        string value = EMPTY;
 
         if (!rawName)
         {
